@@ -1,0 +1,13 @@
+using LanveVel.Connector.PlatformApi.Connection;
+using LanveVel.Connector.PlatformApi.Requests;
+
+namespace LanveVel.Connector.PlatformApi.Clients
+{
+    public interface IScriptClient
+    {
+        /// <summary>
+        /// Looks up a script by code and returns its content as a string.
+        /// </summary>
+        string Download(string code);
+    }
+}
