@@ -1,19 +1,20 @@
 using System.Linq;
 using System.Net;
 using RestSharp;
+using RestSharp.Authenticators;
 
 namespace LanveVel.Connector.PlatformApi.Authentication
 {
-    public class BearerAuthenticator : OAuth2Authenticator
+    public class BearerAuthenticator : IAuthenticator
     {
         readonly string _authorizationValue;
 
-        public BearerAuthenticator(string accessToken) : base(accessToken)
+        public BearerAuthenticator(string accessToken)
         {
             _authorizationValue = "Bearer " + accessToken;
         }
 
-        public override void Authenticate(IRestClient client, IRestRequest request)
+        public void Authenticate(IRestClient client, IRestRequest request)
         {
             // An Authorization header already on the request is left untouched, so a header the
             // caller sets wins over this token.

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using LanveVel.Connector.PlatformApi.Connection;
-using LanveVel.Connector.PlatformApi.Exceptions;
 using LanveVel.Connector.PlatformApi.Models;
-using LanveVel.Connector.PlatformApi.Requests;
 
 namespace LanveVel.Connector.PlatformApi.Clients
 {

@@ -1,8 +1,6 @@
 using LanveVel.Connector.PlatformApi.Connection;
-using LanveVel.Connector.PlatformApi.Requests;
 using LanveVel.Connector.PlatformApi.Models;
 using System.Collections.Generic;
-using LanveVel.Connector.PlatformApi.Exceptions;
 
 namespace LanveVel.Connector.PlatformApi.Clients
 {

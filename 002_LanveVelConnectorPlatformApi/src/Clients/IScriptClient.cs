@@ -1,5 +1,4 @@
 using LanveVel.Connector.PlatformApi.Connection;
-using LanveVel.Connector.PlatformApi.Requests;
 
 namespace LanveVel.Connector.PlatformApi.Clients
 {

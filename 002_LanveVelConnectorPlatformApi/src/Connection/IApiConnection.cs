@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LanveVel.Connector.PlatformApi.Exceptions;
 using LanveVel.Connector.PlatformApi.Models;
 using Newtonsoft.Json;
 using RestSharp;

@@ -1,23 +1,24 @@
 namespace LanveVel.Scripting.PlatformApi.Authentication
 {
     using RestSharp;
+    using RestSharp.Authenticators;
     using System.Linq;
 
     /// <summary>
     /// Sends the access token as an "Authorization: Bearer &lt;token&gt;" HTTP header.
     /// </summary>
-    public class BearerAuthenticator : OAuth2Authenticator
+    public class BearerAuthenticator : IAuthenticator
     {
         private readonly string _authorizationValue;
 
-        public BearerAuthenticator(string accessToken) : base(accessToken)
+        public BearerAuthenticator(string accessToken)
         {
             // The header value is built once here, so the token is fixed for the life of this
             // instance. A new token needs a new authenticator.
             _authorizationValue = $"Bearer {accessToken}";
         }
 
-        public override void Authenticate(IRestClient client, IRestRequest request)
+        public void Authenticate(IRestClient client, IRestRequest request)
         {
             // An Authorization parameter already on the request, matched case-insensitively, is
             // left as it is, so a caller can set its own header on one request. Only when none is

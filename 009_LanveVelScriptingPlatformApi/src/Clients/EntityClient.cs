@@ -21,14 +21,14 @@ namespace LanveVel.Scripting.PlatformApi.Clients
             request.AddParameter("EntityCode", entityCode);
             request.AddParameter("TypeCode", typeCode);
             // ToString sends the enum member's name, not its numeric value.
-            request.AddParameter("TorvodexEntityKind", entityKind.ToString());
+            request.AddParameter("MisEntityKind", entityKind.ToString());
             request.AddParameter("Select", "");
             request.AddParameter("Where", "");
             var entity = _apiConnection.Request<EntityModel>(request);
             if (entity != null)
             {
                 entity.EntityTypeCode = typeCode;
-                entity.TorvodexEntityKind = entityKind;
+                entity.MisEntityKind = entityKind;
                 entity.SetInitialState();
                 return entity;
             }
@@ -43,7 +43,7 @@ namespace LanveVel.Scripting.PlatformApi.Clients
             var request = new ApiRequest(Format("{0}/Entity/GetByCode"), RestSharp.Method.GET);
             request.AddParameter("EntityCode", entityCode);
             request.AddParameter("TypeCode", typeCode);
-            request.AddParameter("TorvodexEntityKind", entityKind.ToString());
+            request.AddParameter("MisEntityKind", entityKind.ToString());
             request.AddParameter("Select", select);
             request.AddParameter("Where", where);
             return _apiConnection.Request<Dictionary<string, object>>(request);
@@ -84,7 +84,7 @@ namespace LanveVel.Scripting.PlatformApi.Clients
             var request = new ApiRequest(Format("{0}/Entity/Remove"), RestSharp.Method.DELETE);
             request.AddParameter("Code", entityCode);
             request.AddParameter("TypeCode", typeCode);
-            request.AddParameter("TorvodexEntityKind", entityKind.ToString());
+            request.AddParameter("MisEntityKind", entityKind.ToString());
             request.AddParameter("RequestID", "");
             return _apiConnection.CommandRequest(request);
         }

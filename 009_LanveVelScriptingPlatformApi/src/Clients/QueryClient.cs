@@ -32,7 +32,7 @@ namespace LanveVel.Scripting.PlatformApi.Clients
             request.AddParameter("GroupBy", query.GroupBy);
             request.AddParameter("IncludeInactives", query.IncludeInactives);
             request.AddParameter("InteractionTypeCode", query.InteractionTypeCode);
-            request.AddParameter("TorvodexEntityKind", query.TorvodexEntityKind.ToString());
+            request.AddParameter("MisEntityKind", query.MisEntityKind.ToString());
             request.AddParameter("OrderBy", query.OrderBy);
             request.AddParameter("Page", query.Page);
             request.AddParameter("ProcessTypeCode", query.ProcessTypeCode);
