@@ -78,7 +78,7 @@ namespace LanveVel.Scripting.PlatformApi.Clients
         /// </summary>
         public List<QueryResultModel> ExecuteToEntityItems(List<QueryDefinitionModel> queries)
         {
-            var request = new ApiRequest(Format("{0}/Reporting/TorvodexEntityItemQuery"), RestSharp.Method.POST);
+            var request = new ApiRequest(Format("{0}/Reporting/MisEntityItemQuery"), RestSharp.Method.POST);
             request.AddBody(new IDWrapper<List<QueryDefinitionModel>>(queries));
             return _apiConnection.Request<List<QueryResultModel>>(request);
         }
