@@ -8,6 +8,7 @@ using Xunit;
 
 namespace LanveVel.Tests
 {
+    [Collection("NLog")]
     public class AuthenticatorAndLoggerTests
     {
         [Fact]
@@ -23,13 +24,20 @@ namespace LanveVel.Tests
             Assert.Equal("Basic x", own.Parameters.Single().Value);
         }
 
-        [Fact]
-        public void LoggerWritesTraceAndCallerPrefixedErrorToNLog()
+        /// <summary>Sends every NLog entry to a memory target; tests that use it share the "NLog" collection.</summary>
+        internal static MemoryTarget CaptureLogs(string layout)
         {
-            var memory = new MemoryTarget { Layout = "${level}|${message}|${exception}" };
+            var memory = new MemoryTarget { Layout = layout };
             var config = new LoggingConfiguration();
             config.AddRuleForAllLevels(memory);
             LogManager.Configuration = config;
+            return memory;
+        }
+
+        [Fact]
+        public void LoggerWritesTraceAndCallerPrefixedErrorToNLog()
+        {
+            var memory = CaptureLogs("${level}|${message}|${exception}");
 
             var logger = new LanveVel.Scripting.Infrastructure.Logs.Logger();
             logger.Trace("tracing");

@@ -1,0 +1,7 @@
+namespace LanveVel.Connector.Service.Models
+{
+    public enum PullType
+    {
+        File
+    }
+}
