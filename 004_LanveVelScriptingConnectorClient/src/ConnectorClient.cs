@@ -50,6 +50,13 @@ namespace LanveVel.Scripting.ConnectorClient
 
 				// Set up the response callback
 				var waitForStringEvent = new ManualResetEvent(false);
+				// Wait for an answer from the connector, registered before the call so that an
+				// answer arriving as soon as Execute returns is not missed
+				proxy.On<ConnectorResponse>("Response", (resp) =>
+				{
+					responseObject = resp;
+					waitForStringEvent.Set();
+				});
 
 				connection.Start().Wait();
 				try
@@ -59,12 +66,6 @@ namespace LanveVel.Scripting.ConnectorClient
 
 					if(result)
                     {
-						// Wait for an answer from the connector
-						proxy.On<ConnectorResponse>("Response", (resp) =>
-						{
-							responseObject = resp;
-							waitForStringEvent.Set();
-						});
 						// WaitOne returns true only when the handler signalled within 25000 ms, so
 						// "timeout" actually holds true on success and the check after the using
 						// block treats false as the timeout.
@@ -100,7 +101,7 @@ namespace LanveVel.Scripting.ConnectorClient
             // Error checking
 
             // Verification if the endpoint has been connected
-            if (defaultResponseObject.StatusCode.Equals("EndpointNotConnected"))
+            if (defaultResponseObject.StatusCode.Equals("ErrorOnExternalSystem"))
             {
                 return defaultResponseObject;
             }

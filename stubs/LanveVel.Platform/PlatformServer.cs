@@ -108,7 +108,9 @@ namespace LanveVel.Platform
                 Context = context;
                 using (var memory = new MemoryStream()) { context.Request.InputStream.CopyTo(memory); Body = memory.ToArray(); }
                 _fields = HttpUtility.ParseQueryString(context.Request.Url.Query);
-                if ((context.Request.ContentType ?? "").StartsWith("application/x-www-form-urlencoded"))
+                // The SignalR client's form posts arrive without a content type.
+                string type = context.Request.ContentType ?? "";
+                if (type == "" || type.StartsWith("application/x-www-form-urlencoded"))
                     _fields.Add(HttpUtility.ParseQueryString(Encoding.UTF8.GetString(Body)));
             }
 
