@@ -121,7 +121,7 @@ namespace LanveVel.Platform
 
             public void Reply(int status, object body, string contentType = "application/json")
             {
-                string text = body as string != null && contentType != "application/json" ? (string)body : JsonConvert.SerializeObject(body);
+                string text = contentType == "application/json" ? JsonConvert.SerializeObject(body) : (string)body;
                 Send(status, Encoding.UTF8.GetBytes(text), contentType);
             }
 
