@@ -77,6 +77,8 @@ namespace LanveVel.Platform
                 case "ExecuteResult": case "CommandResult": case "QueryResult": case "LogsResult": case "PullResult":
                     HubClient to;
                     lock (_hubClients) _hubClients.TryGetValue((string)args[1] ?? "", out to);
+                    // The connector answers one Result; the caller reads a list of them.
+                    if (method == "ExecuteResult" && args[0] is JObject answer && answer["Result"] is JObject single) answer["Result"] = new JArray(single);
                     return to != null && CallClient(to, "Response", args[0]);
                 default:
                     throw new InvalidOperationException("Unknown hub method " + method);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using LanveVel.Scripting.ConnectorClient;
 using LanveVel.Scripting.Core.Contracts;
+using LanveVel.Scripting.Engine.Contracts;
 using Microsoft.AspNet.SignalR.Client;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -9,14 +10,15 @@ using Xunit;
 namespace LanveVel.Tests
 {
     // ConnectorClient.Execute through the stand-in's hub. The connector can't connect without its
-    // licence, so this test's own hub connection plays the connector and answers with ExecuteResult.
+    // licence, so this test's own hub connection plays the connector and answers with ExecuteResult,
+    // in the connector's own type: the engine's Response, as ScriptAdapter.Execute returns it.
     public class ConnectorClientTests : IClassFixture<PlatformFixture>
     {
         private readonly PlatformFixture _platform;
 
         public ConnectorClientTests(PlatformFixture platform) { _platform = platform; }
 
-        private ConnectorResponse ExecuteAgainst(string code, object answer)
+        private ConnectorResponse ExecuteAgainst(string code, Response answer)
         {
             using (var connector = new HubConnection(_platform.Address))
             {
@@ -35,16 +37,16 @@ namespace LanveVel.Tests
         [Fact]
         public void AnOkAnswerWithAResultComesBack()
         {
-            var response = ExecuteAgainst("C1", new { StatusCode = "OK", StatusMessage = "done", Result = new[] { new { Message = "hello world" } } });
+            var response = ExecuteAgainst("C1", new Response { StatusCode = "OK", StatusMessage = "done", Result = new LanveVel.Scripting.Engine.Contracts.ResponseResult { Message = "hello world" } });
             Assert.Equal(new[] { "OK", "done", "hello world" }, new[] { response.StatusCode, response.StatusMessage, response.Result[0].Message });
         }
 
         [Fact]
         public void OtherAnswersAreErrorsOrTimeouts()
         {
-            var failed = ExecuteAgainst("C2", new { StatusCode = "ScriptException", StatusMessage = "bad input" });
+            var failed = ExecuteAgainst("C2", new Response { StatusCode = "ScriptException", StatusMessage = "bad input" });
             Assert.Equal(new[] { "ErrorOnExternalSystem", "bad input" }, new[] { failed.StatusCode, failed.StatusMessage });
-            Assert.Equal("Timeout", ExecuteAgainst("C3", new { StatusCode = "OK" }).StatusCode);
+            Assert.Equal("Timeout", ExecuteAgainst("C3", new Response { StatusCode = "OK" }).StatusCode);
         }
 
         [Fact]
