@@ -164,14 +164,14 @@ namespace LanveVel.Connector.PlatformApi.Connection
                 returnValue.Data = response.Content;
             }
 
-            // Header names are matched case-sensitively.
-            Parameter commandHeader = response.Headers.FirstOrDefault(p => p.Name.Equals("lanvevel-command"));
+            // Header names are matched ignoring case, as HTTP header names are.
+            Parameter commandHeader = response.Headers.FirstOrDefault(p => p.Name.Equals("lanvevel-command", StringComparison.OrdinalIgnoreCase));
             if(commandHeader != null && commandHeader.Value != null)
             {
                 returnValue.Command = commandHeader.Value.ToString();
             }
 
-            Parameter operationHeader = response.Headers.FirstOrDefault(p => p.Name.Equals("lanvevel-operation"));
+            Parameter operationHeader = response.Headers.FirstOrDefault(p => p.Name.Equals("lanvevel-operation", StringComparison.OrdinalIgnoreCase));
             if(operationHeader != null && operationHeader.Value != null)
             {
                 returnValue.Operation = operationHeader.Value.ToString();
