@@ -85,12 +85,15 @@ namespace LanveVel.Tests
             interaction.Attributes["Priority"] = "high";
             interaction.Events["Receipt"] = new List<EventModel> { new EventModel { Quantity = 2 } };
             interaction.Comments.Add(new CommentModel { Text = "urgent" });
+            interaction.Commitments["Buy"][0].CloseCommitment = "C-9";
             _api.ProcessInteraction.Update(interaction);
 
             var read = _api.ProcessInteraction.GetByID("Purchases", "Order", id);
             Assert.Equal("high", read.Attributes["Priority"]);
             Assert.Equal(2, read.Events["Receipt"].Single().Quantity);
             Assert.Equal(2, read.Commitments["Buy"].Single().Quantity);
+            Assert.Equal("C-9", read.Commitments["Buy"].Single().CloseCommitment);
+            Assert.Null(_api.ProcessInteraction.GetByID("Purchases", "Order", id + 1000));
             Assert.Equal("urgent", read.Comments.Single().Text);
 
             _api.ProcessInteraction.Annul("Purchases", "Order", id, "duplicate");

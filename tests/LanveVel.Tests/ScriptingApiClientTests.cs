@@ -98,6 +98,7 @@ namespace LanveVel.Tests
             var draft = new InteractionModel { ProcessTypeCode = "Sales", InteractionTypeCode = "Invoice", CompanyCode = "C1", NumberSerieCode = "A" };
             draft.Attributes["Total"] = 10L;
             draft.Events["Sale"] = new List<EventModel> { new EventModel { Amount = 10, Resource = "P1" } };
+            draft.Commitments["Due"] = new List<CommitmentModel> { new CommitmentModel { Amount = 10 } };
             var id = (long)((Newtonsoft.Json.Linq.JObject)_api.ProcessInteraction.Create(draft).Data)["ID"];
             Assert.Equal(2, _api.ProcessInteraction.GetNextNumber("Sales", "Invoice", "C1", "A").Numerator);
 
@@ -106,12 +107,17 @@ namespace LanveVel.Tests
             interaction.Attributes["Total"] = 15L;
             interaction.Events["Sale"].Add(new EventModel { Amount = 5, Resource = "P2" });
             interaction.Comments.Add(new CommentModel { Text = "checked" });
+            interaction.Events["Sale"][0].Attributes["Note"] = "late";
+            interaction.Commitments["Due"][0].Attributes["Note"] = "late";
+            interaction.Commitments["Due"][0].CloseCommitment = "C-9";
             _api.ProcessInteraction.Update(interaction);
 
             var read = _api.ProcessInteraction.GetByID("Sales", "Invoice", id);
             Assert.Equal(15L, read.Attributes["Total"]);
             Assert.Equal(new[] { "P1", "P2" }, read.Events["Sale"].Select(e => e.Resource));
             Assert.Equal("checked", read.Comments.Single().Text);
+            Assert.Equal(new object[] { "late", "late", "C-9" }, new[] { read.Events["Sale"][0].Attributes["Note"], read.Commitments["Due"][0].Attributes["Note"], read.Commitments["Due"][0].CloseCommitment });
+            Assert.Null(_api.ProcessInteraction.GetByID("Sales", "Invoice", id + 1000));
 
             _api.ProcessInteraction.Annul("Sales", "Invoice", id, "wrong customer");
             var trail = _api.ProcessInteraction.GetApprovalTrail(id).Single();

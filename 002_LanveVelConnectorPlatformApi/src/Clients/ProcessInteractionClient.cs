@@ -32,8 +32,10 @@ namespace LanveVel.Connector.PlatformApi.Clients
             ApiRequest request = new ApiRequest(Format("{0}/ProcessInteraction/GetProcessInteraction"), Method.GET);
             request.AddParameter("ID", id);
             var item = this._apiConnection.Request<InteractionModel>(request);
-            // Every fetched model passes through SetInitialState before the caller sees it.
-            item.SetInitialState();
+            // Every fetched model passes through SetInitialState before the caller sees it; not
+            // found gives null.
+            if (item != null)
+                item.SetInitialState();
             return item;
         }
 

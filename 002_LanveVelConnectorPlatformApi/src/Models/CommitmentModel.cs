@@ -92,6 +92,7 @@ namespace LanveVel.Connector.PlatformApi.Models
             checkForPropertyValueUpdates("CommitmentToFulfill", null, CommitmentToFulfill, dataToUpdate);
             checkForPropertyValueUpdates("TransactionalEntityToRectify", null, TransactionalEntityToRectify, dataToUpdate);
             checkForPropertyValueUpdates("AmountToFulfill", null, AmountToFulfill, dataToUpdate);
+            checkForPropertyValueUpdates("CloseCommitment", null, CloseCommitment, dataToUpdate);
 
             //Check for updated attributes
             var attCollectionUpd = new Dictionary<string, object>();
@@ -131,13 +132,13 @@ namespace LanveVel.Connector.PlatformApi.Models
             checkForPropertyValueUpdates("ExternalSystemCode", cmmtToCompare.ExternalSystemCode, ExternalSystemCode, dataToUpdate);
             checkForPropertyValueUpdates("ExternalCode", cmmtToCompare.ExternalCode, ExternalCode, dataToUpdate);
             checkForPropertyValueUpdates("CommitmentToFulfill", cmmtToCompare.CommitmentToFulfill, CommitmentToFulfill, dataToUpdate);
-            // Unlike the no-argument form, CloseCommitment is not compared here, and EntityType,
-            // Code and RowNumber never are.
+            // EntityType, Code and RowNumber are never compared.
             checkForPropertyValueUpdates("TransactionalEntityToRectify",
                                          cmmtToCompare.TransactionalEntityToRectify,
                                          TransactionalEntityToRectify,
                                          dataToUpdate);
             checkForPropertyValueUpdates("AmountToFulfill", cmmtToCompare.AmountToFulfill, AmountToFulfill, dataToUpdate);         
+            checkForPropertyValueUpdates("CloseCommitment", cmmtToCompare.CloseCommitment, CloseCommitment, dataToUpdate);
 
             //Check for updated attributes
             var attCollectionUpd = new Dictionary<string, object>();

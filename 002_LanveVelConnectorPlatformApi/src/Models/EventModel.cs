@@ -83,7 +83,6 @@ namespace LanveVel.Connector.PlatformApi.Models
             checkForPropertyValueUpdates("CommitmentToFulfill", null, CommitmentToFulfill, dataToUpdate);
             checkForPropertyValueUpdates("TransactionalEntityToRectify", null, TransactionalEntityToRectify, dataToUpdate);
             checkForPropertyValueUpdates("AmountToFulfill", null, AmountToFulfill, dataToUpdate);
-            // Unlike the commitment diff, events also carry CloseCommitment.
             checkForPropertyValueUpdates("CloseCommitment", null, CloseCommitment, dataToUpdate);
 
             //Check for updated attributes

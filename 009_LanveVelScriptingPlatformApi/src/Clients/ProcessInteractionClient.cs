@@ -11,7 +11,8 @@ namespace LanveVel.Scripting.PlatformApi.Clients
         { }
 
         /// <summary>
-        /// SetInitialState is called on the returned model before it is handed to the caller.
+        /// Returns null when the service answers not found; otherwise SetInitialState is called on
+        /// the returned model before it is handed to the caller.
         /// </summary>
         public InteractionModel GetByID(string processType, string interactionType, long id)
         {
@@ -19,7 +20,10 @@ namespace LanveVel.Scripting.PlatformApi.Clients
                 var request = new ApiRequest(Format("{0}/ProcessInteraction/GetProcessInteraction"), RestSharp.Method.GET);
                 request.AddParameter("ID", id);
                 var entity = _apiConnection.Request<InteractionModel>(request);
-                entity.SetInitialState();
+                if (entity != null)
+                {
+                    entity.SetInitialState();
+                }
                 return entity;
             }
         }

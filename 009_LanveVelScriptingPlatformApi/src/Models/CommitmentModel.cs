@@ -78,7 +78,7 @@ namespace LanveVel.Scripting.PlatformApi.Models
 
         /// <summary>
         /// With no earlier copy, each field is compared against null, so every field that is not
-        /// null is sent. CloseCommitment is never part of this update.
+        /// null is sent.
         /// </summary>
         internal override Object GetUpdateObject(Boolean approveFields = false)
         {
@@ -101,6 +101,7 @@ namespace LanveVel.Scripting.PlatformApi.Models
             checkForPropertyValueUpdates("CommitmentToFulfill", null, CommitmentToFulfill, obj);
             checkForPropertyValueUpdates("TransactionalEntityToRectify", null, TransactionalEntityToRectify, obj);
             checkForPropertyValueUpdates("AmountToFulfill", null, AmountToFulfill, obj);
+            checkForPropertyValueUpdates("CloseCommitment", null, CloseCommitment, obj);
             checkForPropertyValueUpdates("Relationships", null, Relationships, obj);
 
             Dictionary<String, Object> attrs = new Dictionary<String, Object>(); ;
@@ -140,15 +141,16 @@ namespace LanveVel.Scripting.PlatformApi.Models
             checkForPropertyValueUpdates("CommitmentToFulfill", comm.CommitmentToFulfill, CommitmentToFulfill, obj);
             checkForPropertyValueUpdates("TransactionalEntityToRectify", comm.TransactionalEntityToRectify, TransactionalEntityToRectify, obj);
             checkForPropertyValueUpdates("AmountToFulfill", comm.AmountToFulfill, AmountToFulfill, obj);
+            checkForPropertyValueUpdates("CloseCommitment", comm.CloseCommitment, CloseCommitment, obj);
             checkForPropertyValueUpdates("Relationships", comm.Relationships, Relationships, obj);
 
             Dictionary<String, Object> attrs = new Dictionary<String, Object>(); ;
 
-            // Every current attribute key must also be in comm.Attributes, otherwise the indexer
-            // throws KeyNotFoundException.
+            // An attribute missing from comm.Attributes is compared against null, so a new key is
+            // always sent.
             foreach (KeyValuePair<String, Object> attr in this.Attributes)
             {
-                checkForPropertyValueUpdates(attr.Key, comm.Attributes[attr.Key], attr.Value, attrs);
+                checkForPropertyValueUpdates(attr.Key, comm.Attributes.ContainsKey(attr.Key) ? comm.Attributes[attr.Key] : null, attr.Value, attrs);
             }
 
             obj["Attributes"] = attrs;

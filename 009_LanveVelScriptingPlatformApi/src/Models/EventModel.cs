@@ -73,7 +73,7 @@ namespace LanveVel.Scripting.PlatformApi.Models
 
         /// <summary>
         /// With no earlier copy, each field is compared against null, so every field that is not
-        /// null is sent; unlike commitments, this includes CloseCommitment.
+        /// null is sent.
         /// </summary>
         internal override Object GetUpdateObject(Boolean approveFields = false)
         {
@@ -139,11 +139,11 @@ namespace LanveVel.Scripting.PlatformApi.Models
 
             Dictionary<String, Object> attrs = new Dictionary<String, Object>(); ;
 
-            // A key that is absent from evt.Attributes makes the indexer throw
-            // KeyNotFoundException.
+            // A key that is absent from evt.Attributes is compared against null, so it is always
+            // sent.
             foreach (KeyValuePair<String, Object> attr in this.Attributes)
             {
-                checkForPropertyValueUpdates(attr.Key, evt.Attributes[attr.Key], attr.Value, attrs);
+                checkForPropertyValueUpdates(attr.Key, evt.Attributes.ContainsKey(attr.Key) ? evt.Attributes[attr.Key] : null, attr.Value, attrs);
             }
 
             obj["Attributes"] = attrs;
