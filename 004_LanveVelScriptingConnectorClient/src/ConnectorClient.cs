@@ -83,17 +83,19 @@ namespace LanveVel.Scripting.ConnectorClient
 						defaultResponseObject.StatusMessage = defaultResponseObject.StatusMessage + inner.Message + " ";
 					// An AggregateException comes from the blocking .Result on Invoke; each inner
 					// message is appended with a trailing space, so the message ends in a space.
+					waitForStringEvent.Dispose();
 					return defaultResponseObject;
 				}
 				catch (Exception exc)
 				{
 					defaultResponseObject.StatusCode = "ErrorOnExternalSystem";
 					defaultResponseObject.StatusMessage = exc.Message;
+					waitForStringEvent.Dispose();
 					return defaultResponseObject;
 				}
 
-				// The early returns in the catch blocks skip this Dispose and Stop and rely on the
-				// using block alone.
+				// The early returns in the catch blocks dispose the wait handle themselves and leave
+				// the Stop to the using block.
 				waitForStringEvent.Dispose();
                 connection.Stop();
 
