@@ -258,8 +258,8 @@ namespace LanveVel.Connector.Service
                     }
                 };
 
-                resolveDNS(configuration.Connector.Code);
-                if (!initConnection(connection, configuration.Connector.Code))
+                resolveDNS(configuration.Server.Endpoint);
+                if (!initConnection(connection, configuration.Server.Endpoint))
                 {
                     logger.Fatal("Error starting connection...");
                     Stop();
@@ -274,17 +274,18 @@ namespace LanveVel.Connector.Service
                         logger.Info("GetLogs request received for connectionID: " + connection.ConnectionId);
 
                         if (!startDate.HasValue) { startDate = new DateTime(2015, 01, 01); }
-                        if (!endDate.HasValue) { endDate = DateTime.Now; }
+                        if (!endDate.HasValue) { endDate = DateTime.UtcNow; }
 
                         string query = "*[System[Provider[@Name='lanveVel Connector'] and TimeCreated[@SystemTime>='{0}' and @SystemTime<='{1}']]]";
                         query = string.Format(query, startDate.Value.ToString("yyyy-MM-ddTHH:mm:ss.000Z"), endDate.Value.ToString("yyyy-MM-ddTHH:mm:ss.999Z"));
-                        EventLogReader logReader = new EventLogReader(new EventLogQuery("Application", PathType.LogName, query));
+                        using EventLogReader logReader = new EventLogReader(new EventLogQuery("Application", PathType.LogName, query));
 
                         List<string> logs = new List<string>();
                         var log = logReader.ReadEvent();
                         while (log != null)
                         {
                             logs.Add(string.Format("[{0}] {1}", (log.TimeCreated.HasValue ? log.TimeCreated.Value.ToString("yyyy-MM-dd HH:mm:ss") : ""), log.Properties[0].Value));
+                            log.Dispose();
                             log = logReader.ReadEvent();
                         }
 
@@ -472,7 +473,7 @@ namespace LanveVel.Connector.Service
             }
             catch (Exception e)
             {
-                logger.Error("Cannot connect: " + e.StackTrace);
+                logger.Error(e, "Cannot connect: ");
             }
         }
     }
@@ -534,7 +535,9 @@ namespace LanveVel.Connector.Service
     {
         var tcs = new TaskCompletionSource<object>();
 
-        new System.Threading.Timer(_ => tcs.SetResult(null)).Change(milliseconds, -1);
+        System.Threading.Timer timer = null;
+        timer = new System.Threading.Timer(_ => { timer.Dispose(); tcs.SetResult(null); });
+        timer.Change(milliseconds, -1);
 
         return tcs.Task;
     }
