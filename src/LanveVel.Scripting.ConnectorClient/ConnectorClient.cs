@@ -34,7 +34,7 @@ namespace LanveVel.Scripting.ConnectorClient
 
 			var request = new { tenant, script, context, entity, parameters };
 
-			bool timeout = false;
+			bool answered = false;
             ConnectorResponse responseObject = null;
 
 			// Default response object
@@ -49,13 +49,13 @@ namespace LanveVel.Scripting.ConnectorClient
 				var proxy = connection.CreateHubProxy("LanveVelConnector");
 
 				// Set up the response callback
-				var waitForStringEvent = new ManualResetEvent(false);
+				var responseReceived = new ManualResetEvent(false);
 				// Wait for an answer from the connector, registered before the call so that an
 				// answer arriving as soon as Execute returns is not missed
 				proxy.On<ConnectorResponse>("Response", (resp) =>
 				{
 					responseObject = resp;
-					waitForStringEvent.Set();
+					responseReceived.Set();
 				});
 
 				connection.Start().Wait();
@@ -66,10 +66,9 @@ namespace LanveVel.Scripting.ConnectorClient
 
 					if(result)
                     {
-						// WaitOne returns true only when the handler signalled within 25000 ms, so
-						// "timeout" actually holds true on success and the check after the using
-						// block treats false as the timeout.
-						timeout = waitForStringEvent.WaitOne(25000);
+						// WaitOne returns true only when the handler signalled within 25000 ms; the
+						// check after the using block treats false as the timeout.
+						answered = responseReceived.WaitOne(25000);
 					}
                     else
                     {
@@ -83,20 +82,20 @@ namespace LanveVel.Scripting.ConnectorClient
 						defaultResponseObject.StatusMessage = defaultResponseObject.StatusMessage + inner.Message + " ";
 					// An AggregateException comes from the blocking .Result on Invoke; each inner
 					// message is appended with a trailing space, so the message ends in a space.
-					waitForStringEvent.Dispose();
+					responseReceived.Dispose();
 					return defaultResponseObject;
 				}
 				catch (Exception exc)
 				{
 					defaultResponseObject.StatusCode = "ErrorOnExternalSystem";
 					defaultResponseObject.StatusMessage = exc.Message;
-					waitForStringEvent.Dispose();
+					responseReceived.Dispose();
 					return defaultResponseObject;
 				}
 
 				// The early returns in the catch blocks dispose the wait handle themselves and leave
 				// the Stop to the using block.
-				waitForStringEvent.Dispose();
+				responseReceived.Dispose();
                 connection.Stop();
 
             }
@@ -108,7 +107,7 @@ namespace LanveVel.Scripting.ConnectorClient
                 return defaultResponseObject;
             }
             // Timeout
-            if (!timeout)
+            if (!answered)
             {
                 defaultResponseObject.StatusCode = "Timeout";
                 return defaultResponseObject;
