@@ -105,26 +105,26 @@ namespace LanveVel.Connector.PlatformApi.Models
         internal override object GetUpdateObject(object objToCompare)
         {
             //Changes always need to update the object here, not the original object.
-            var cmmtToCompare = (EventModel)objToCompare;
+            var evtToCompare = (EventModel)objToCompare;
 
             var dataToUpdate = new Dictionary<string, object>();
 
             //Check for updated properties
-            checkForPropertyValueUpdates("DateOccurred", cmmtToCompare.DateOccurred, DateOccurred, dataToUpdate);
-            checkForPropertyValueUpdates("Duration", cmmtToCompare.Duration, Duration, dataToUpdate);
-            checkForPropertyValueUpdates("WhenNoticed", cmmtToCompare.WhenNoticed, WhenNoticed, dataToUpdate);
-            checkForPropertyValueUpdates("ProviderAgent", cmmtToCompare.ProviderAgent, ProviderAgent, dataToUpdate);
-            checkForPropertyValueUpdates("ReceiverAgent", cmmtToCompare.ReceiverAgent, ReceiverAgent, dataToUpdate);
-            checkForPropertyValueUpdates("Resource", cmmtToCompare.Resource, Resource, dataToUpdate);
-            checkForPropertyValueUpdates("Amount", cmmtToCompare.Amount, Amount, dataToUpdate);
-            checkForPropertyValueUpdates("Quantity", cmmtToCompare.Quantity, Quantity, dataToUpdate);
-            checkForPropertyValueUpdates("Inactive", cmmtToCompare.Inactive, Inactive, dataToUpdate);
-            checkForPropertyValueUpdates("ExternalSystemCode", cmmtToCompare.ExternalSystemCode, ExternalSystemCode, dataToUpdate);
-            checkForPropertyValueUpdates("ExternalCode", cmmtToCompare.ExternalCode, ExternalCode, dataToUpdate);
-            checkForPropertyValueUpdates("CommitmentToFulfill", cmmtToCompare.CommitmentToFulfill, CommitmentToFulfill, dataToUpdate);
-            checkForPropertyValueUpdates("TransactionalEntityToRectify", cmmtToCompare.TransactionalEntityToRectify, TransactionalEntityToRectify, dataToUpdate);
-            checkForPropertyValueUpdates("AmountToFulfill", cmmtToCompare.AmountToFulfill, AmountToFulfill, dataToUpdate);
-            checkForPropertyValueUpdates("CloseCommitment", cmmtToCompare.CloseCommitment, CloseCommitment, dataToUpdate);
+            checkForPropertyValueUpdates("DateOccurred", evtToCompare.DateOccurred, DateOccurred, dataToUpdate);
+            checkForPropertyValueUpdates("Duration", evtToCompare.Duration, Duration, dataToUpdate);
+            checkForPropertyValueUpdates("WhenNoticed", evtToCompare.WhenNoticed, WhenNoticed, dataToUpdate);
+            checkForPropertyValueUpdates("ProviderAgent", evtToCompare.ProviderAgent, ProviderAgent, dataToUpdate);
+            checkForPropertyValueUpdates("ReceiverAgent", evtToCompare.ReceiverAgent, ReceiverAgent, dataToUpdate);
+            checkForPropertyValueUpdates("Resource", evtToCompare.Resource, Resource, dataToUpdate);
+            checkForPropertyValueUpdates("Amount", evtToCompare.Amount, Amount, dataToUpdate);
+            checkForPropertyValueUpdates("Quantity", evtToCompare.Quantity, Quantity, dataToUpdate);
+            checkForPropertyValueUpdates("Inactive", evtToCompare.Inactive, Inactive, dataToUpdate);
+            checkForPropertyValueUpdates("ExternalSystemCode", evtToCompare.ExternalSystemCode, ExternalSystemCode, dataToUpdate);
+            checkForPropertyValueUpdates("ExternalCode", evtToCompare.ExternalCode, ExternalCode, dataToUpdate);
+            checkForPropertyValueUpdates("CommitmentToFulfill", evtToCompare.CommitmentToFulfill, CommitmentToFulfill, dataToUpdate);
+            checkForPropertyValueUpdates("TransactionalEntityToRectify", evtToCompare.TransactionalEntityToRectify, TransactionalEntityToRectify, dataToUpdate);
+            checkForPropertyValueUpdates("AmountToFulfill", evtToCompare.AmountToFulfill, AmountToFulfill, dataToUpdate);
+            checkForPropertyValueUpdates("CloseCommitment", evtToCompare.CloseCommitment, CloseCommitment, dataToUpdate);
 
             //Check for updated attributes
             var attCollectionUpd = new Dictionary<string, object>();
@@ -132,8 +132,8 @@ namespace LanveVel.Connector.PlatformApi.Models
             // Keys removed since the earlier copy produce no entry.
             foreach (var kvp in Attributes)
             {
-                if (cmmtToCompare.Attributes.ContainsKey(kvp.Key))
-                    checkForPropertyValueUpdates(kvp.Key, cmmtToCompare.Attributes[kvp.Key], kvp.Value, attCollectionUpd);
+                if (evtToCompare.Attributes.ContainsKey(kvp.Key))
+                    checkForPropertyValueUpdates(kvp.Key, evtToCompare.Attributes[kvp.Key], kvp.Value, attCollectionUpd);
                 else
                     checkForPropertyValueUpdates(kvp.Key, null, kvp.Value, attCollectionUpd);
             }

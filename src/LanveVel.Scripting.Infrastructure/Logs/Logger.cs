@@ -7,12 +7,12 @@ namespace LanveVel.Scripting.Infrastructure.Logs
 {
     public class Logger : ILogging
     {
-        private readonly NLog.Logger _Logger;
+        private readonly NLog.Logger _logger;
 
         public Logger()
         {
             // The NLog logger is named after this class, not the calling one.
-            _Logger = NLog.LogManager.GetCurrentClassLogger();
+            _logger = NLog.LogManager.GetCurrentClassLogger();
         }
 
         private static string GetCallerInfoString(
@@ -27,7 +27,7 @@ namespace LanveVel.Scripting.Infrastructure.Logs
            [CallerLineNumber] int sourceLineNumber = 0)
         {
             // Caller arguments are accepted but never written here.
-            _Logger.Trace(message);
+            _logger.Trace(message);
             System.Diagnostics.Trace.WriteLine(message);
         }
 
@@ -40,7 +40,7 @@ namespace LanveVel.Scripting.Infrastructure.Logs
             // and a null message throws ArgumentNullException, so nothing is logged.
             var result = string.Format(message, object1, object2, object3, object4);
             // Caller info prefixes only the NLog entry, e.g. "C:\src\Runner.cs(42):Run:bad input".
-            _Logger.Error(exception, $"{GetCallerInfoString(memberName, sourceFilePath, sourceLineNumber)}:{result}");
+            _logger.Error(exception, $"{GetCallerInfoString(memberName, sourceFilePath, sourceLineNumber)}:{result}");
             System.Diagnostics.Trace.WriteLine(result);
         }
     }
