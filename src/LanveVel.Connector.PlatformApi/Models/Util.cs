@@ -95,7 +95,7 @@ namespace LanveVel.Connector.PlatformApi.Models
                     // Starts from the entity's own payload, then overwrites UpdateType, ID and
                     // RowNumber. The cast throws if GetUpdateObject returns anything other than a
                     // string-keyed dictionary.
-                    Dictionary<string,object> jsObject = (Dictionary <string,object>)((Updatable) i).GetUpdateObject();
+                    Dictionary<string,object> jsObject = (Dictionary <string,object>)i.GetUpdateObject();
                     jsObject["UpdateType"] = "CREATED";
                     jsObject["ID"] = i.ID;
                     // One-based: the first row in the list gets RowNumber 1.
@@ -114,7 +114,7 @@ namespace LanveVel.Connector.PlatformApi.Models
                     var copy = item.Value.First(iv => i.ID.Equals(iv.ID));
                     // Passing the original row lets the entity report only the fields that
                     // changed.
-                    Dictionary<string,object> jsObject = (Dictionary <string,object>)((Updatable) copy).GetUpdateObject(i);
+                    Dictionary<string,object> jsObject = (Dictionary <string,object>)copy.GetUpdateObject(i);
                     jsObject["ID"] = i.ID;
                     jsObject["UpdateType"] = "UPDATED";
                     jsObject["RowNumber"] = new object[]{null,item.Value.IndexOf(copy) + 1};
