@@ -41,16 +41,14 @@ namespace LanveVel.Scripting.PlatformApi.Clients
             // To avoid text/JSON also being appended to body.. 
             request.AlwaysMultipartFormData = true;
 
-            {
-                // Send request.
-                var requestTask = _apiConnection.RequestAsync<object>(request);
+            // Send request.
+            var requestTask = _apiConnection.RequestAsync<object>(request);
 
-                // Wait for result of request - not ideal for async.
-                requestTask.Wait();
+            // Wait for result of request - not ideal for async.
+            requestTask.Wait();
 
-                // A null reply yields null rather than throwing.
-                return requestTask.Result?.ToString();
-            }
+            // A null reply yields null rather than throwing.
+            return requestTask.Result?.ToString();
         }
     }
 }

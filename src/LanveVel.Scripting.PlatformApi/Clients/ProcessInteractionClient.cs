@@ -16,16 +16,14 @@ namespace LanveVel.Scripting.PlatformApi.Clients
         /// </summary>
         public InteractionModel GetByID(string processType, string interactionType, long id)
         {
+            var request = new ApiRequest(Format("{0}/ProcessInteraction/GetProcessInteraction"), RestSharp.Method.GET);
+            request.AddParameter("ID", id);
+            var entity = _apiConnection.Request<InteractionModel>(request);
+            if (entity != null)
             {
-                var request = new ApiRequest(Format("{0}/ProcessInteraction/GetProcessInteraction"), RestSharp.Method.GET);
-                request.AddParameter("ID", id);
-                var entity = _apiConnection.Request<InteractionModel>(request);
-                if (entity != null)
-                {
-                    entity.SetInitialState();
-                }
-                return entity;
+                entity.SetInitialState();
             }
+            return entity;
         }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace LanveVel.Scripting.PlatformApi.Models
             checkForPropertyValueUpdates("CloseCommitment", null, CloseCommitment, obj);
             checkForPropertyValueUpdates("Relationships", null, Relationships, obj);
 
-            Dictionary<String, Object> attrs = new Dictionary<String, Object>(); ;
+            Dictionary<String, Object> attrs = new Dictionary<String, Object>();
 
             foreach (KeyValuePair<String, Object> attr in this.Attributes)
             {
@@ -144,7 +144,7 @@ namespace LanveVel.Scripting.PlatformApi.Models
             checkForPropertyValueUpdates("CloseCommitment", comm.CloseCommitment, CloseCommitment, obj);
             checkForPropertyValueUpdates("Relationships", comm.Relationships, Relationships, obj);
 
-            Dictionary<String, Object> attrs = new Dictionary<String, Object>(); ;
+            Dictionary<String, Object> attrs = new Dictionary<String, Object>();
 
             // An attribute missing from comm.Attributes is compared against null, so a new key is
             // always sent.

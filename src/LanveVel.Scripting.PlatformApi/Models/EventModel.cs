@@ -98,7 +98,7 @@ namespace LanveVel.Scripting.PlatformApi.Models
             checkForPropertyValueUpdates("CloseCommitment", null, CloseCommitment, obj);
             checkForPropertyValueUpdates("Relationships", null, Relationships, obj);
 
-            Dictionary<String, Object> attrs = new Dictionary<String, Object>(); ;
+            Dictionary<String, Object> attrs = new Dictionary<String, Object>();
 
             foreach (KeyValuePair<String, Object> attr in this.Attributes)
             {
@@ -137,7 +137,7 @@ namespace LanveVel.Scripting.PlatformApi.Models
             checkForPropertyValueUpdates("CloseCommitment", evt.CloseCommitment, CloseCommitment, obj);
             checkForPropertyValueUpdates("Relationships", evt.Relationships, Relationships, obj);
 
-            Dictionary<String, Object> attrs = new Dictionary<String, Object>(); ;
+            Dictionary<String, Object> attrs = new Dictionary<String, Object>();
 
             // A key that is absent from evt.Attributes is compared against null, so it is always
             // sent.
